@@ -55,7 +55,7 @@ namespace ZenraTra.Parsers
 			chTagClose = XHTMLParser.XTokens.GetChar(XHTMLParser.XTokens.EToken.TagClose);
 			chClosure = XHTMLParser.XTokens.GetChar(XHTMLParser.XTokens.EToken.ClosureMark);
 
-			if (eDocTypeSave == XHTMLParser.EDoctype.None)
+			if (eDocTypeSave == XHTMLParser.EDoctype.Unknown)
 				eDocTypeSave = parser.Doctype;
 		}
 
@@ -289,7 +289,7 @@ namespace ZenraTra.Parsers
 			{
 				XHTMLParser.XTokens.EToken eTok = AllowReformat()
 					? XHTMLParser.XTokens.Token(ch)
-					: XHTMLParser.XTokens.EToken.TextContentChar;
+					: XHTMLParser.XTokens.EToken.Unknown;
 				if(eTok == XHTMLParser.XTokens.EToken.WhiteSpace)
 				{
 					cWhiteSpaceSeq++;
@@ -461,7 +461,7 @@ namespace ZenraTra.Parsers
 			if (null == tgin)
 				throw new XHTMLParserException(xnd, "missing tag information during HTML generation");
 			
-			if((tgin.Info & XHTMLParser.XTagInfo.EInfo.NoEndTag) > 0)
+			if((tgin.Info & XHTMLParser.XTagInfo.EInfo.NeverClosing) > 0)
 				return false; // input doesn't get a closing tag
 
 			// otherwise, this may be self-closing and require all or only a slash

@@ -270,7 +270,7 @@ namespace HtmlHelper
 
             if (sDtdUri == null || sDtdUri == "")
             {
-                if (this.Doctype == XHTMLParser.EDoctype.XHTML_10_strict)
+                if (this.Doctype == XHTMLParser.EDoctype.XHTML)
                 {
                     // Attempt to load it from embedded resource
                     Assembly assembly = typeof(Sgml.SgmlReader).Assembly;

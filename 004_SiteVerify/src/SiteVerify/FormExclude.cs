@@ -7,7 +7,7 @@ using ZenraTra.Config;
 using ZenraTra.General;
 
 using HtmlHelper;
-using HtmlHelper.XLinkChecker;
+using XLinkItem = HtmlHelper.XLinkChecker.XLinkItem;
 using System.Web;
 using System.Drawing;
 
@@ -75,8 +75,8 @@ namespace SiteVerify
             string sType = lvi.SubItems[0].Text;
             string sValue = lvi.SubItems[1].Text;
 
-            ExclusionItem.EType eType = ExclusionItem.EType.Invalid;
-            for (int i1 = 0; i1 < (int)ExclusionItem.EType.Invalid; i1++)
+            ExclusionItem.EType eType = ExclusionItem.EType.Max;
+            for (int i1 = 0; i1 < (int)ExclusionItem.EType.Max; i1++)
             {
                 ExclusionItem.EType e1 = (ExclusionItem.EType)i1;
                 string s1 = e1.ToString();
@@ -86,7 +86,7 @@ namespace SiteVerify
                     break;
                 }
             }
-            if (eType == ExclusionItem.EType.Invalid)
+            if (eType == ExclusionItem.EType.Max)
             { return null; }
 
             ExclusionItem xi = new ExclusionItem(sValue, eType);
@@ -199,7 +199,7 @@ namespace SiteVerify
 
                 if (IsWhitespace(sValue))
                 { sb.AppendFormat("Entry #{0} is empty.\r\n", nChecked); }
-                else if (xi.Valid(ref sXiMsg) == false)
+                else if (xi.Valid(out sXiMsg) == false)
                 {
                     sb.AppendFormat("Entry #{0} is invalid (empty or bad RE).\r\n", nChecked);
                 }
@@ -283,7 +283,7 @@ namespace SiteVerify
         {
             ExclusionItem xiEditing = SaveExclusionItem();
             string sMsg = null;
-            if (xiEditing.Valid(ref sMsg) == false)
+            if (xiEditing.Valid(out sMsg) == false)
             {
                 MessageBox.Show(this, sMsg, "Invalid Exclusion");
                 xiEditing = null;

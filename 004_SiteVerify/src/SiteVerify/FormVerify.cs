@@ -869,7 +869,7 @@ namespace SiteVerify
         private void LoadResultsForwards()
         {
             // master list of what we parsed
-            var lst = Results.ItemList(XLinkChecker.XLinkItem.EType.Page);
+            var lst = Results.ItemList(XLinkChecker.XLinkItem.EType.WebPage);
             foreach (XLinkChecker.XLinkItem xli in lst)
             {
                 // include with checkbox
@@ -944,7 +944,7 @@ namespace SiteVerify
         private void LoadResultsReversed()
         {
             // master list of targets we gathered
-            var lstRoot = Results.ItemList(XLinkChecker.XLinkItem.EType.Target);
+            var lstRoot = Results.ItemList(XLinkChecker.XLinkItem.EType.Any);
             foreach (XLinkChecker.XLinkItem xli in lstRoot)
             {
                 // include with checkbox

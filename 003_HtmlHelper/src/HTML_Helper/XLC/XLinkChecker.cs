@@ -386,7 +386,7 @@ namespace HtmlHelper
             public Exception Exception
             {
                 get { return ex; }
-                set { ex = value; }
+                set { ex = value; ToggleStatus(EStatus.ProcessingException, value != null); }
             }
 
             /// <summary>
@@ -403,7 +403,14 @@ namespace HtmlHelper
                 Parsed = 0x0010,
                 Relocated = 0x0020,
                 Excluded = 0x0040,
-                TextAvailable = 0x0080
+                TextAvailable = 0x0080,
+                ContentType = 0x0100,
+                ContentLength = 0x0200,
+                ContentLocation = 0x0400,
+                ContentEncoding = 0x0800,
+                CharacterSet = 0x1000,
+                ProcessingException = 0x2000,
+                AccessFailure = 0x4000
             } // end of enum EStatus
 
             /// <summary>
@@ -479,7 +486,7 @@ namespace HtmlHelper
             public bool Verified
             {
                 get { return TestStatus(EStatus.Verified); }
-                internal set { ToggleStatus(EStatus.Verified, value); }
+                internal set { ToggleStatus(EStatus.Verified, value); ToggleStatus(EStatus.AccessFailure, !value); }
             }
 
             internal bool Registered
@@ -567,7 +574,7 @@ namespace HtmlHelper
             public int ContentLength
             {
                 get { return cbLength; }
-                internal set { cbLength = value; }
+                internal set { cbLength = value; ToggleStatus(EStatus.ContentLength, value >= 0); }
             }
 
             /// <summary>
@@ -577,7 +584,7 @@ namespace HtmlHelper
             public string CharacterSet
             {
                 get { return sCharSet; }
-                internal set { sCharSet = value; }
+                internal set { sCharSet = value; ToggleStatus(EStatus.CharacterSet, !string.IsNullOrEmpty(value)); }
             }
 
             /// <summary>
@@ -592,6 +599,7 @@ namespace HtmlHelper
             public void SetContentType(string sContent)
             {
                 sContentType = sContent;
+                ToggleStatus(EStatus.ContentType, !string.IsNullOrEmpty(sContent));
                 if (sContentType == null || sContent.Length == 0)
                 {
                     et = EType.Unknown;
@@ -614,7 +622,7 @@ namespace HtmlHelper
             public string ContentLocation
             {
                 get { return sContentLocation; }
-                internal set { sContentLocation = value; }
+                internal set { sContentLocation = value; ToggleStatus(EStatus.ContentLocation, value != null); }
             }
 
             public override string ToString()

@@ -67,7 +67,7 @@ namespace HtmlHelper
       (
       )
       {
-      Transform(XHTMLParser.XTagInfo.EInfo.NONE);
+      Transform(XHTMLParser.XTagInfo.EInfo.None);
       }
 
     public void Transform
@@ -76,7 +76,7 @@ namespace HtmlHelper
       )
       {
       XParseStream p = Parse();
-      if (efAlter != XHTMLParser.XTagInfo.EInfo.NONE)
+      if (efAlter != XHTMLParser.XTagInfo.EInfo.None)
         {
         XHTMLTransform x = new XHTMLTransform(p, efAlter);
         x.Transform();
@@ -97,7 +97,7 @@ namespace HtmlHelper
       )
       {
       XParseStream p = new XParseStream(txin);
-      if (this.edt == XHTMLParser.EDoctype.HTML_STRICT)
+      if (this.edt == XHTMLParser.EDoctype.HTML)
         p.SetHTMLDoctype();
 
       if (Relaxed)
