@@ -241,10 +241,9 @@ namespace ZenraTra.Parsers
 					PutLineBreak();
 					PutComment(sCommentTrademark);
 					PutLineBreak();
+					bPutTrademarkAlready = true;
 				}
 			}
-			
-			bPutTrademarkAlready = true;
 		} // AfterChildrenTrademarking
 
 		protected static string sXMLHeader = @"<?xml version=""1.0"" encoding=""utf-8""?>";

@@ -68,6 +68,7 @@ namespace ZenraTra.Parsers
 				XHTMLParser.XDoctypeNode xdn = xnd as XHTMLParser.XDoctypeNode;
 				if ( xdn == null )
 					throw new XHTMLParserException( xnd, "invalid DOCTYPE node during XHTMLTransform" );
+				xdn.ReparseAttributes();
 				parser.DoctypeNotify( xdn );
 			}
 

@@ -93,7 +93,7 @@ public partial class XHTMLParser
 			}
 
 		/// <returns>successful parse</returns>
-		private bool ReparseAttributes()
+		internal bool ReparseAttributes()
 			{
 			if (Attributes.Count < 3)
 			 	{
