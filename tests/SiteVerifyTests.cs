@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using HtmlHelper;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SiteVerify.Tests
+{
+	/// <summary>
+	/// 004_SiteVerify: the program started through its Main, its forms driven as a person would,
+	/// against a local site. Settings go to a temporary XDG_CONFIG_HOME, the registry to a
+	/// temporary MONO_REGISTRY_PATH, and a stand-in xdg-open on PATH records what is opened.
+	/// </summary>
+	public class SiteVerifyTests : IDisposable
+	{
+		private readonly string sTemp = Path.Combine(Path.GetTempPath(), "sv-" + Guid.NewGuid().ToString("N"));
+		private readonly string sOpened;
+		private readonly LocalSite site = new LocalSite();
+		private FormVerify fv;
+
+		public SiteVerifyTests()
+		{
+			Directory.CreateDirectory(Path.Combine(sTemp, "bin"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(sTemp, "config"));
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(sTemp, "registry"));
+			sOpened = Path.Combine(sTemp, "opened.txt");
+			string sBrowser = Path.Combine(sTemp, "bin", "xdg-open");
+			File.WriteAllText(sBrowser, "#!/bin/sh\necho \"$@\" >> \"" + sOpened + "\"\n");
+			Process.Start("chmod", "+x " + sBrowser).WaitForExit();
+			Environment.SetEnvironmentVariable("PATH", Path.Combine(sTemp, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
+			site.Pages["/site/"] = "<html><head><title>Index</title></head><body><p>Welcome home</p>" +
+				"<a href=\"page2.html\">two</a> <a href=\"missing.html\">gone</a> <img src=\"image.png\"> <a href=\"sub/page3.html\">three</a></body></html>";
+			site.Pages["/site/page2.html"] = "<html><body><p>Page two</p><a href=\"sub/page3.html\">three</a></body></html>";
+			site.Pages["/site/sub/page3.html"] = "<html><body><a href=\"../page2.html\">back</a></body></html>";
+			site.Pages["/site/image.png"] = "PNG";
+		}
+
+		public void Dispose()
+		{
+			site.Dispose();
+			Directory.Delete(sTemp, true);
+		}
+
+		private static T F<T>(object o, string sField)
+		{
+			return (T)o.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		private T F<T>(string sField)
+		{
+			return F<T>(fv, sField);
+		}
+
+		private static TForm Open<TForm>() where TForm : Form
+		{
+			return Application.OpenForms.OfType<TForm>().FirstOrDefault();
+		}
+
+		/// <summary>
+		/// Starts SiteVerify through its Main on a UI thread and runs the steps one by one from a
+		/// timer on that thread; a step that returns false is tried again at the next tick. The
+		/// steps must end with the program closed.
+		/// </summary>
+		private void RunApp(params Func<bool>[] asteps)
+		{
+			Exception exFail = null;
+			Thread thrd = new Thread(() =>
+			{
+				int iStep = 0;
+				bool bBusy = false;
+				Stopwatch swStep = Stopwatch.StartNew();
+				System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
+				tmr.Interval = 50;
+				tmr.Tick += (s, e) =>
+				{
+					if (bBusy || iStep >= asteps.Length)
+						return;
+					bBusy = true;
+					try
+					{
+						fv = global::SiteVerify.SiteVerify.Instance.MainForm;
+						if (asteps[iStep]())
+						{
+							iStep++;
+							swStep.Restart();
+						}
+						else if (swStep.ElapsedMilliseconds > 30000)
+							throw new TimeoutException("step " + iStep + " did not complete");
+					}
+					catch (Exception ex)
+					{
+						exFail = ex;
+						iStep = asteps.Length;
+						Application.Exit();
+					}
+					bBusy = false;
+				};
+				tmr.Start();
+				typeof(global::SiteVerify.SiteVerify).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static)
+					.Invoke(null, new object[] { new string[0] });
+				tmr.Dispose();
+				if (exFail == null && iStep < asteps.Length)
+					exFail = new Exception("the program ended at step " + iStep);
+			});
+			thrd.SetApartmentState(ApartmentState.STA);
+			thrd.Start();
+			Assert.True(thrd.Join(120000), "the program did not end");
+			if (exFail != null)
+				throw new Exception("SiteVerify run failed", exFail);
+		}
+
+		private Func<bool> Eula(bool bAccept)
+		{
+			return () =>
+			{
+				FormEula fe = Open<FormEula>();
+				if (fe == null)
+					return false;
+				F<Button>(fe, bAccept ? "butnAccept" : "butnCancel").PerformClick();
+				return true;
+			};
+		}
+
+		private Func<bool> Do(Action act)
+		{
+			return () => { act(); return true; };
+		}
+
+		private Func<bool> Close()
+		{
+			return Do(() => fv.Close());
+		}
+
+		private Func<bool> Click(string sMenu)
+		{
+			return Do(() => F<ToolStripMenuItem>(sMenu).PerformClick());
+		}
+
+		/// <summary>
+		/// Does an action that opens a modal dialog after this step has returned.
+		/// </summary>
+		private Func<bool> Post(Action act)
+		{
+			return Do(() => fv.BeginInvoke(act));
+		}
+
+		private Func<bool> Dialog<TForm>(Action<TForm> act) where TForm : Form
+		{
+			return () =>
+			{
+				TForm frm = Open<TForm>();
+				if (frm == null || !frm.Visible)
+					return false;
+				act(frm);
+				return true;
+			};
+		}
+
+		private Func<bool> Message(string sTitle)
+		{
+			return () =>
+			{
+				Form frm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == sTitle);
+				if (frm == null)
+					return false;
+				frm.Close();
+				return true;
+			};
+		}
+
+		private string Status
+		{
+			get { return F<ToolStripStatusLabel>("stripRight").Text; }
+		}
+
+		/// <summary>
+		/// Types the address and runs Actions > Run until the run ends.
+		/// </summary>
+		private Func<bool>[] Run(string sUrl)
+		{
+			return new Func<bool>[] {
+				Do(() => F<ComboBox>("cbxUrl").Text = sUrl),
+				Click("menuActRun"),
+				() => Status != null && (Status.StartsWith("Success") || Status.StartsWith("Errors")) };
+		}
+
+		private string[] Tree()
+		{
+			return F<TreeView>("tvwLink").Nodes.Cast<TreeNode>().Select(tn => tn.Text.Replace(site.Root, "/") + "(" + tn.Nodes.Count + ")").ToArray();
+		}
+
+		private Func<bool>[] Steps(params object[] aSteps)
+		{
+			return aSteps.SelectMany(o => o as Func<bool>[] ?? new[] { (Func<bool>)o }).ToArray();
+		}
+
+		[Fact]
+		public void StartAsksForTheLicenceAndKeepsTheSettings()
+		{
+			RunApp(Eula(false));
+			RunApp(Steps(Eula(true), Do(() => Assert.True(fv.Visible)),
+				Click("menuOptThreads2"), Click("menuOptPreserve"), Click("menuOptFold"), Run(site.Root + "site"), Close()));
+			RunApp(Do(() =>
+			{
+				Assert.Null(Open<FormEula>());
+				Assert.True(F<ToolStripMenuItem>("menuOptThreads2").Checked);
+				Assert.False(F<ToolStripMenuItem>("menuOptThreads5").Checked);
+				Assert.True(F<ToolStripMenuItem>("menuOptPreserve").Checked);
+				Assert.False(F<ToolStripMenuItem>("menuOptFold").Checked);
+				Assert.Equal(site.Root + "site/", F<ComboBox>("cbxUrl").Items[0]);
+			}), Close());
+		}
+
+		[Fact]
+		public void RunCrawlsTheSiteAndShowsTheResults()
+		{
+			RunApp(Steps(Eula(true), Click("menuOptPreserve"), Run(site.Root + "site"), Do(() =>
+			{
+				Assert.Equal(site.Root + "site/", F<ComboBox>("cbxUrl").Text);
+				Assert.Equal("Errors: 5 items registered, 4 verified, 0 excluded, 3 pages parsed", Status);
+				Assert.Equal(5, F<ListView>("lvwItems").Items.Count);
+				Assert.Contains(F<ListView>("lvwItems").Items.Cast<ListViewItem>(), lvi => lvi.Text == "404:Not Found");
+				Assert.Equal(new[] { "/site/(4)", "/site/page2.html(1)", "/site/sub/page3.html(1)" }, Tree());
+				Assert.Equal("Direction: From --> To", F<ToolStripStatusLabel>("stripLeft").Text);
+
+				TreeView tvw = F<TreeView>("tvwLink");
+				tvw.SelectedNode = tvw.Nodes[1];
+				string sDetails = F<RichTextBox>("rtbxDetails").Text;
+				Assert.Contains("URL: " + site.Root + "site/page2.html", sDetails);
+				Assert.Contains("Type: Web Page", sDetails);
+				Assert.Contains("HTTP result: 200:OK", sDetails);
+				Assert.Contains("Content type: text/html; charset=utf-8", sDetails);
+				Assert.Contains("Status information: Content Type, Content Length, Content Location, Character Set", sDetails);
+				Assert.Contains("Page two", F<TextBox>("tbxHtml").Text);
+			}), Click("menuOptLinks"), Do(() =>
+			{
+				Assert.Equal("Direction: To --> From", F<ToolStripStatusLabel>("stripLeft").Text);
+				Assert.Equal(new[] { "/site/(0)", "/site/image.png(1)", "/site/missing.html(1)", "/site/page2.html(2)", "/site/sub/page3.html(2)" }, Tree());
+				foreach (string sBad in new[] { site.Root + "site/?page=1", "no url at all" })
+				{
+					F<ComboBox>("cbxUrl").Text = sBad;
+					F<CheckBox>("ckbxSite").Checked = false;
+					F<CheckBox>("ckbxSite").Checked = true;
+					Assert.False(F<ToolStripMenuItem>("menuActRun").Enabled, sBad);
+				}
+			}), Close()));
+		}
+	}
+}
