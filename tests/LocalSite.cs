@@ -98,7 +98,12 @@ namespace SiteVerify.Tests
 				resp.ContentLength64 = ab.Length;
 				if (ctx.Request.HttpMethod != "HEAD")
 				{
-					resp.OutputStream.Write(ab, 0, ab.Length);
+					// a page named "stall" sends half its body, then waits before the rest
+					int cbFirst = sPath.Contains("stall") ? ab.Length / 2 : ab.Length;
+					resp.OutputStream.Write(ab, 0, cbFirst);
+					resp.OutputStream.Flush();
+					Thread.Sleep(cbFirst < ab.Length ? 8000 : 0);
+					resp.OutputStream.Write(ab, cbFirst, ab.Length - cbFirst);
 				}
 				resp.Close();
 			}

@@ -80,6 +80,16 @@ namespace SiteVerify.Tests
 				tmr.Interval = 50;
 				tmr.Tick += (s, e) =>
 				{
+					if (exFail == null && swStep.ElapsedMilliseconds > 30000)
+						exFail = new TimeoutException("step " + iStep + " did not complete");
+					if (exFail != null)
+					{
+						// unwind: close the top form, one a tick, so each modal loop ends in turn
+						Form frmTop = Application.OpenForms.Cast<Form>().LastOrDefault();
+						if (frmTop != null)
+							frmTop.Close();
+						return;
+					}
 					if (bBusy || iStep >= asteps.Length)
 						return;
 					bBusy = true;
@@ -91,14 +101,10 @@ namespace SiteVerify.Tests
 							iStep++;
 							swStep.Restart();
 						}
-						else if (swStep.ElapsedMilliseconds > 30000)
-							throw new TimeoutException("step " + iStep + " did not complete");
 					}
 					catch (Exception ex)
 					{
 						exFail = ex;
-						iStep = asteps.Length;
-						Application.Exit();
 					}
 					bBusy = false;
 				};
@@ -251,6 +257,127 @@ namespace SiteVerify.Tests
 					Assert.False(F<ToolStripMenuItem>("menuActRun").Enabled, sBad);
 				}
 			}), Close()));
+		}
+
+		private static void Type(TextBox tbx, string sText)
+		{
+			tbx.Text = sText;
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tbx, new object[] { new KeyPressEventArgs('x') });
+		}
+
+		[Fact]
+		public void StopEndsARunAndResetEmptiesTheViews()
+		{
+			site.Pages["/slow/"] = "<html><body>" + string.Concat(Enumerable.Range(0, 20).Select(i => "<a href=\"p" + i + ".html\">" + i + "</a>")) + "</body></html>";
+			site.DelayMS = 300;
+			Func<bool> twoDone = () => F<ListView>("lvwItems").Items.Count >= 2;
+			RunApp(Eula(true), Do(() => F<ComboBox>("cbxUrl").Text = site.Root + "slow/"), Click("menuActRun"), twoDone,
+				Do(() => F<ToolStripSplitButton>("butnStop").PerformButtonClick()), Do(() =>
+				{
+					Assert.False(F<ToolStripMenuItem>("menuActStop").Enabled);
+					Assert.True(F<ToolStripMenuItem>("menuActRun").Enabled);
+					Assert.True(string.IsNullOrEmpty(Status));
+					Assert.Empty(Tree());
+					Assert.Empty(F<ListView>("lvwItems").Items);
+				}),
+				Click("menuOptClear"), Click("menuActRun"), twoDone, Click("menuActStop"), Do(() =>
+				{
+					Assert.Equal("Incomplete Results", Status);
+					int cShown = F<TreeView>("tvwLink").Nodes[0].Nodes.Count;
+					Assert.True(cShown < 20, "completed items only");
+					F<ToolStripMenuItem>("menuOptShowInc").PerformClick();
+					Assert.Equal(20, F<TreeView>("tvwLink").Nodes[0].Nodes.Count);
+				}),
+				Click("menuActReset"), Do(() =>
+				{
+					Assert.Empty(Tree());
+					Assert.True(string.IsNullOrEmpty(Status));
+					Assert.Equal("", F<RichTextBox>("rtbxDetails").Text);
+				}), Close());
+		}
+
+		[Fact]
+		public void ExclusionsAreEditedStoredAndApplied()
+		{
+			Func<FormExclude, bool> okEnabled = fe => F<Button>(fe, "butnOK").Enabled;
+			RunApp(Steps(Eula(true), Do(() => F<ComboBox>("cbxUrl").Text = site.Root + "site/"), Post(() => F<Button>("butnExcl").PerformClick()),
+				Dialog<FormExclude>(fe =>
+				{
+					ComboBox cbxType = F<ComboBox>(fe, "cbxType");
+					TextBox tbxValue = F<TextBox>(fe, "tbxValue");
+					ListView lvw = F<ListView>(fe, "lvwExclude");
+					Assert.Equal(site.Root + "site/", F<TextBox>(fe, "tbxUrl").Text);
+					Type(tbxValue, "sub");
+					F<Button>(fe, "butnAdd").PerformClick();
+					Assert.Contains("'" + site.Root + "site/sub' generated from 'sub'", F<TextBox>(fe, "tbxMsgs").Text);
+					Assert.True(okEnabled(fe));
+
+					cbxType.SelectedIndex = 1;
+					Type(tbxValue, "   ");
+					F<Button>(fe, "butnAdd").PerformClick();
+					Assert.Contains("Entry #1 is empty.", F<TextBox>(fe, "tbxMsgs").Text);
+					Assert.False(okEnabled(fe));
+					lvw.Items[1].Selected = true;
+					Assert.True(F<Button>(fe, "butnUpdate").Enabled);
+					Type(tbxValue, "image");
+					F<Button>(fe, "butnUpdate").PerformClick();
+					Assert.True(okEnabled(fe));
+
+					cbxType.SelectedIndex = 0;
+					Type(tbxValue, "a b");
+					F<Button>(fe, "butnAdd").PerformClick();
+					Assert.Contains("Entry #2 'a b' is not properly URL encoded.", F<TextBox>(fe, "tbxMsgs").Text);
+					Assert.False(okEnabled(fe));
+					lvw.Items[2].Selected = true;
+					F<Button>(fe, "butnDelete").PerformClick();
+					Assert.Equal(new[] { "Normal", "RegExp" }, lvw.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray());
+					Assert.True(okEnabled(fe));
+					F<Button>(fe, "butnOK").PerformClick();
+				}),
+				Run(site.Root + "site/"), Do(() =>
+				{
+					Assert.Equal("Errors: 5 items registered, 2 verified, 2 excluded, 2 pages parsed", Status);
+					Assert.Equal(0, site.Hits("/site/sub/page3.html") + site.Hits("/site/image.png"));
+					Assert.Equal(new[] { "/site/(2)", "/site/page2.html(0)" }, Tree());
+				}), Click("menuOptShowExcluded"), Do(() => Assert.Equal(new[] { "/site/(4)", "/site/page2.html(1)" }, Tree())), Close()));
+
+			RunApp(Post(() => F<Button>("butnExcl").PerformClick()), Dialog<FormExclude>(fe =>
+			{
+				Assert.Equal(2, F<ListView>(fe, "lvwExclude").Items.Count);
+				F<Button>(fe, "butnCancel").PerformClick();
+			}), Close());
+		}
+
+		[Fact]
+		public void SaveAsCsvWritesEveryLinkPair()
+		{
+			string sCsv = Path.Combine(sTemp, "links.csv");
+			RunApp(Steps(Eula(true), Run(site.Root + "site/"), Post(() => F<ToolStripMenuItem>("menuFileSaveCSV").PerformClick()),
+				() =>
+				{
+					Form fd = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Save Link Database as CSV File");
+					if (fd == null || !fd.Visible)
+						return false;
+					Control[] actl = AllControls(fd).ToArray();
+					actl.OfType<ComboBox>().First(c => c.Visible && c.Enabled && c.DropDownStyle == ComboBoxStyle.DropDown).Text = sCsv;
+					actl.OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+					return true;
+				}, () => File.Exists(sCsv), Close()));
+			string[] asLines = File.ReadAllLines(sCsv);
+			Assert.Equal("Status Code,Link Source,Link Target,Content Type,Content Length,Error/Exception", asLines[0]);
+			Assert.Equal(8, asLines.Length);
+			Assert.Matches("^\"NotFound\",\"" + site.Root + "site/\",\"" + site.Root + "site/missing.html\",\"\",\"\\d+\",\"404 Not Found\"$", asLines[3]);
+			Assert.Contains("\"OK\",\"" + site.Root + "site/page2.html\",\"" + site.Root + "site/sub/page3.html\",\"text/html; charset=utf-8\"", string.Join("\n", asLines));
+		}
+
+		private static IEnumerable<Control> AllControls(Control ctl)
+		{
+			foreach (Control c in ctl.Controls)
+			{
+				yield return c;
+				foreach (Control cSub in AllControls(c))
+					yield return cSub;
+			}
 		}
 	}
 }

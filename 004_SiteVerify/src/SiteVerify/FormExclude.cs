@@ -232,8 +232,8 @@ namespace SiteVerify
                         sb.AppendFormat("Entry #{0}: '{1}' (regular expression)\r\n", nChecked, sValue);
                         nValid++;
                     }
-                    nChecked++;
                 }
+                nChecked++;
             }
 
             if (nChecked == 0)
