@@ -76,6 +76,27 @@ namespace SiteVerify.Tests
 				int iStep = 0;
 				bool bBusy = false;
 				Stopwatch swStep = Stopwatch.StartNew();
+				// steps run from posted messages, so that a step that opens a modal dialog
+				// does not hold up the timer
+				Control ctlPost = new Control();
+				ctlPost.CreateControl();
+				Action runStep = () =>
+				{
+					try
+					{
+						fv = global::SiteVerify.SiteVerify.Instance.MainForm;
+						if (exFail == null && asteps[iStep]())
+						{
+							iStep++;
+							swStep.Restart();
+						}
+					}
+					catch (Exception ex)
+					{
+						exFail = exFail ?? ex;
+					}
+					bBusy = false;
+				};
 				System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
 				tmr.Interval = 50;
 				tmr.Tick += (s, e) =>
@@ -88,30 +109,18 @@ namespace SiteVerify.Tests
 						Form frmTop = Application.OpenForms.Cast<Form>().LastOrDefault();
 						if (frmTop != null)
 							frmTop.Close();
-						return;
 					}
-					if (bBusy || iStep >= asteps.Length)
-						return;
-					bBusy = true;
-					try
+					else if (!bBusy && iStep < asteps.Length)
 					{
-						fv = global::SiteVerify.SiteVerify.Instance.MainForm;
-						if (asteps[iStep]())
-						{
-							iStep++;
-							swStep.Restart();
-						}
+						bBusy = true;
+						ctlPost.BeginInvoke(runStep);
 					}
-					catch (Exception ex)
-					{
-						exFail = ex;
-					}
-					bBusy = false;
 				};
 				tmr.Start();
 				typeof(global::SiteVerify.SiteVerify).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static)
 					.Invoke(null, new object[] { new string[0] });
 				tmr.Dispose();
+				ctlPost.Dispose();
 				if (exFail == null && iStep < asteps.Length)
 					exFail = new Exception("the program ended at step " + iStep);
 			});
@@ -144,17 +153,17 @@ namespace SiteVerify.Tests
 			return Do(() => fv.Close());
 		}
 
-		private Func<bool> Click(string sMenu)
-		{
-			return Do(() => F<ToolStripMenuItem>(sMenu).PerformClick());
-		}
-
 		/// <summary>
-		/// Does an action that opens a modal dialog after this step has returned.
+		/// Clicks a menu item or button of the main window; the click is posted, so that the
+		/// next step runs inside a modal dialog the click opens.
 		/// </summary>
-		private Func<bool> Post(Action act)
+		private Func<bool> Click(string sItem)
 		{
-			return Do(() => fv.BeginInvoke(act));
+			return Do(() =>
+			{
+				object o = F<object>(sItem);
+				fv.BeginInvoke(o is ToolStripItem ? (Action)((ToolStripItem)o).PerformClick : ((Button)o).PerformClick);
+			});
 		}
 
 		private Func<bool> Dialog<TForm>(Action<TForm> act) where TForm : Form
@@ -300,7 +309,7 @@ namespace SiteVerify.Tests
 		public void ExclusionsAreEditedStoredAndApplied()
 		{
 			Func<FormExclude, bool> okEnabled = fe => F<Button>(fe, "butnOK").Enabled;
-			RunApp(Steps(Eula(true), Do(() => F<ComboBox>("cbxUrl").Text = site.Root + "site/"), Post(() => F<Button>("butnExcl").PerformClick()),
+			RunApp(Steps(Eula(true), Do(() => F<ComboBox>("cbxUrl").Text = site.Root + "site/"), Click("butnExcl"),
 				Dialog<FormExclude>(fe =>
 				{
 					ComboBox cbxType = F<ComboBox>(fe, "cbxType");
@@ -341,7 +350,7 @@ namespace SiteVerify.Tests
 					Assert.Equal(new[] { "/site/(2)", "/site/page2.html(0)" }, Tree());
 				}), Click("menuOptShowExcluded"), Do(() => Assert.Equal(new[] { "/site/(4)", "/site/page2.html(1)" }, Tree())), Close()));
 
-			RunApp(Post(() => F<Button>("butnExcl").PerformClick()), Dialog<FormExclude>(fe =>
+			RunApp(Click("butnExcl"), Dialog<FormExclude>(fe =>
 			{
 				Assert.Equal(2, F<ListView>(fe, "lvwExclude").Items.Count);
 				F<Button>(fe, "butnCancel").PerformClick();
@@ -352,7 +361,7 @@ namespace SiteVerify.Tests
 		public void SaveAsCsvWritesEveryLinkPair()
 		{
 			string sCsv = Path.Combine(sTemp, "links.csv");
-			RunApp(Steps(Eula(true), Run(site.Root + "site/"), Post(() => F<ToolStripMenuItem>("menuFileSaveCSV").PerformClick()),
+			RunApp(Steps(Eula(true), Run(site.Root + "site/"), Click("menuFileSaveCSV"),
 				() =>
 				{
 					Form fd = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Save Link Database as CSV File");
@@ -368,6 +377,86 @@ namespace SiteVerify.Tests
 			Assert.Equal(8, asLines.Length);
 			Assert.Matches("^\"NotFound\",\"" + site.Root + "site/\",\"" + site.Root + "site/missing.html\",\"\",\"\\d+\",\"404 Not Found\"$", asLines[3]);
 			Assert.Contains("\"OK\",\"" + site.Root + "site/page2.html\",\"" + site.Root + "site/sub/page3.html\",\"text/html; charset=utf-8\"", string.Join("\n", asLines));
+		}
+
+		private ToolStripMenuItem SubMenu(string sMenu, string sText)
+		{
+			return F<ToolStripMenuItem>(sMenu).DropDownItems.Cast<ToolStripMenuItem>().Single(m => m.Text == sText);
+		}
+
+		private Func<bool> Expect(string sStatus)
+		{
+			return Do(() => Assert.Equal(sStatus, Status));
+		}
+
+		[Fact]
+		public void OptionsTakeEffect()
+		{
+			site.Pages["/many/"] = "<html><body>" + string.Concat(Enumerable.Range(0, 150).Select(i => "<a href=\"m" + i + ".html\">" + i + "</a>")) + "</body></html>";
+			site.Pages["/f/"] = "<html><body><a href=\"Page.html\">1</a><a href=\"page.html\">2</a></body></html>";
+			site.Pages["/f/page.html"] = "<html><body>p</body></html>";
+			site.Pages["/r/"] = "<html><body><a href=\"html5.html\">5</a></body></html>";
+			site.Pages["/r/html5.html"] = "<!DOCTYPE html><html><body>five</body></html>";
+			site.Pages["/l/"] = "<html><body><a href=\"" + site.Root + "outside.html\">out</a></body></html>";
+			site.Pages["/outside.html"] = "<html><body><a href=\"/never.html\">never</a></body></html>";
+			site.Pages["/t/"] = "<html><body><a href=\"stall.html\">slow</a></body></html>";
+			site.Pages["/t/stall.html"] = "<html><body>" + new string('x', 4000) + "</body></html>";
+			Func<bool> parseFailure = () => F<ListView>("lvwItems").Items.Cast<ListViewItem>().Any(lvi => lvi.Text == "417:Parse Failure");
+			RunApp(Steps(Eula(true),
+				// target limit: the run stops once 100 targets are registered
+				Click("menuOptClear"), Do(() => SubMenu("menuOptLimit", "100").PerformClick()),
+				Do(() => { site.DelayMS = 20; F<ComboBox>("cbxUrl").Text = site.Root + "many/"; }), Click("menuActRun"),
+				Message("Processing Stopped"), Expect("Incomplete Results"), Do(() => site.DelayMS = 0),
+				// fold case (on by default)
+				Run(site.Root + "f/"), Expect("Success: 2 items registered, 2 verified, 0 excluded, 2 pages parsed"),
+				Click("menuOptFold"), Run(site.Root + "f/"), Expect("Success: 3 items registered, 3 verified, 0 excluded, 3 pages parsed"),
+				// relaxed parsing accepts a DOCTYPE without public identifier
+				Run(site.Root + "r/"), parseFailure, Expect("Errors: 2 items registered, 1 verified, 0 excluded, 2 pages parsed"),
+				Click("menuOptRelax"), Run(site.Root + "r/"), Expect("Success: 2 items registered, 2 verified, 0 excluded, 2 pages parsed"),
+				// limit to URL (off by default)
+				Run(site.Root + "l/"), Expect("Errors: 3 items registered, 2 verified, 0 excluded, 2 pages parsed"),
+				Click("menuOptLimitToURL"), Run(site.Root + "l/"), Expect("Success: 2 items registered, 2 verified, 0 excluded, 1 pages parsed"),
+				// HTTP timeout: the page that stalls for 8 s fails at 5 s
+				Do(() => SubMenu("menuOptTimeout", "5 seconds").PerformClick()),
+				Run(site.Root + "t/"), Expect("Errors: 2 items registered, 1 verified, 0 excluded, 1 pages parsed"),
+				Do(() => Assert.True(SubMenu("menuOptTimeout", "5 seconds").Checked)),
+				// clear URL history
+				Click("menuOptClearHist"), Do(() => Assert.Equal(new object[] { "http://localhost/" }, F<ComboBox>("cbxUrl").Items.Cast<object>().ToArray())),
+				Do(() => Assert.False(F<ToolStripMenuItem>("menuOptFirefox").Available)),
+				Close()));
+		}
+
+		[Fact]
+		public void HelpShowsAboutAndTheGuideAndLinksOpenInTheBrowser()
+		{
+			// "Use Firefox/Mozilla" is offered when the registry names Firefox's path: here the stand-in
+			Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Mozilla\Mozilla Firefox\99.0\Main");
+			rk.SetValue("PathToExe", Path.Combine(sTemp, "bin", "xdg-open"));
+			rk.Close();
+			rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Mozilla\Mozilla Firefox", true);
+			rk.SetValue("CurrentVersion", "99.0");
+			rk.Close();
+			RunApp(Eula(true), Do(() => Assert.True(F<ToolStripMenuItem>("menuOptFirefox").Available)), Click("menuOptFirefox"),
+				Click("menuHelpAbout"), Dialog<FormAbout>(fa =>
+				{
+					Assert.Equal("SiteVerify: 1.2.57.0", F<TextBox>(fa, "tbxVers").Text);
+					string[] asAsm = F<ListBox>(fa, "lbxAsm").Items.Cast<string>().ToArray();
+					Assert.Contains(asAsm, s => s.StartsWith("HtmlHelper, Version="));
+					Assert.Contains(asAsm, s => s.StartsWith("ZenraTra.Parsers, Version="));
+					Assert.Contains("SiteVerify crawls a web site", F<RichTextBox>(fa, "rtbxAbout").Text);
+					fa.GetType().GetMethod("rtbxAbout_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(fa, new object[] { null, new LinkClickedEventArgs("http://example.test/about") });
+					F<Button>(fa, "butnOK").PerformClick();
+				}),
+				() => File.Exists(sOpened) && File.ReadAllText(sOpened).Contains("-new-tab http://example.test/about"),
+				Do(() =>
+				{
+					// Help > Guide hands Help/default.htm beside the program to the system (Process.Start)
+					string sHelp = (string)typeof(FormVerify).GetProperty("HelpDirectory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+					Assert.Equal(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Help"), sHelp);
+					string sGuide = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", "default.htm");
+					Assert.Contains("Actions &gt; Run", File.ReadAllText(sGuide));
+				}), Close());
 		}
 
 		private static IEnumerable<Control> AllControls(Control ctl)
