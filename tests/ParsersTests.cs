@@ -150,6 +150,44 @@ namespace SiteVerify.Tests
 		}
 
 		[Fact]
+		public void ReplaceSelfPutsANewNodeInPlaceWithTheOldContents()
+		{
+			XParseStream xps = Parse("<div>\n<p class=\"first\">Hello <b>bold</b> world</p>\n</div>");
+			XHTMLParser.XNode xndP = xps.CollectByTag("p")[0];
+			XHTMLParser.XNode xndNew = xndP.ReplaceSelf("section");
+			Assert.Same(xndNew, xps.CollectByTag("div")[0].Children[1]);
+			Assert.All(xndNew.Children, x => Assert.Same(xndNew, x.Parent));
+			Assert.Equal("first", xndNew.FindAttribute("class").Value);
+			Assert.Equal(xndP.LineNumber, xndNew.LineNumber);
+			string sOut = Path.Combine(sDir, "out.xhtml");
+			XGenerateFile gen = new XGenerateFile(sOut, xps);
+			gen.PutTrademark = false;
+			gen.Reformat = false;
+			gen.Generate();
+			Assert.Equal("<div>\n<section class=\"first\">Hello <b>bold</b> world</section>\n</div>", File.ReadAllText(sOut));
+
+			XParseStream xpsHtml = new XParseStream(new StringReader("<p>one<i></i></p>"));
+			xpsHtml.SetHTMLDoctype();
+			xpsHtml.Parse();
+			xpsHtml.CollectByTag("i")[0].ReplaceSelf("em");
+			XGenerateFile genHtml = new XGenerateFile(sOut, xpsHtml);
+			genHtml.PutTrademark = false;
+			genHtml.Reformat = false;
+			genHtml.Generate();
+			Assert.Equal("<p>one<em></em></p>", File.ReadAllText(sOut));
+		}
+
+		[Fact]
+		public void XStringKnowsWhetherItIsInsideAQuotation()
+		{
+			XHTMLParser.XString xs = new XHTMLParser.XString();
+			xs.Append("title=\"it's here\"");
+			Assert.False(xs.InQuotation());
+			xs.Append(" alt='say \"hi");
+			Assert.True(xs.InQuotation());
+		}
+
+		[Fact]
 		public void TransformGivesAnHtmlPageTheXhtmlDeclarations()
 		{
 			XParseStream xps = new XParseStream(new StringReader("<html><head><title>t</title></head><body><p>x</p></body></html>"));

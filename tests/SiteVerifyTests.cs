@@ -341,6 +341,13 @@ namespace SiteVerify.Tests
 					F<Button>(fe, "butnDelete").PerformClick();
 					Assert.Equal(new[] { "Normal", "RegExp" }, lvw.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray());
 					Assert.True(okEnabled(fe));
+
+					Type(tbxValue, "sub/page3.html?a=1");
+					F<Button>(fe, "butnAdd").PerformClick();
+					Assert.Contains("Entry #2: '" + site.Root + "site/sub/page3.html?a=1' generated from 'sub/page3.html?a=1'", F<TextBox>(fe, "tbxMsgs").Text);
+					Assert.True(okEnabled(fe));
+					lvw.Items[2].Selected = true;
+					F<Button>(fe, "butnDelete").PerformClick();
 					F<Button>(fe, "butnOK").PerformClick();
 				}),
 				Run(site.Root + "site/"), Do(() =>

@@ -166,9 +166,7 @@ namespace SiteVerify
 
         private bool IsUrlEncoded(string s)
         {
-            string sDecode = HttpUtility.UrlDecode(s);
-            string sReEncode = HttpUtility.UrlEncode(sDecode);
-            return (String.Compare(s, sReEncode, true) == 0);
+            return Uri.IsWellFormedUriString(s, UriKind.RelativeOrAbsolute);
         }
 
         private bool GetRelativeUri(string sUri, out Uri uriTest)
@@ -178,7 +176,7 @@ namespace SiteVerify
             if (IsWhitespace(sUri))
             { return false; }
 
-            string sEncoded = HttpUtility.UrlEncode(sUri);
+            string sEncoded = HttpUtility.UrlPathEncode(sUri);
 
             return (Uri.TryCreate(sEncoded, UriKind.Relative, out uriTest));
         }

@@ -831,6 +831,11 @@ public partial class XHTMLParser
 
 			this.Parent.Children[iMe] = xndNew;
 			xndNew.lstChild = this.Children;
+			foreach (XNode xndChild in xndNew.lstChild)
+				xndChild.xnParent = xndNew;
+			xndNew.lstAttr = this.lstAttr;
+			xndNew.bClosed = bClosed; xndNew.bEndTagFound = bEndTagFound; xndNew.bDangling = bDangling;
+			xndNew.cLine = cLine; xndNew.cChar = cChar;
 
 			this.lstChild = null;
 			this.xnParent = null;

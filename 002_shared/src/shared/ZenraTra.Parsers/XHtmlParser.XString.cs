@@ -102,7 +102,7 @@ public partial class XHTMLParser
 					{
 					if (stkch.Count > 0 && stkch.Peek() == ch)
 						stkch.Pop(); // close quote
-					else
+					else if (stkch.Count == 0) // the other quote is literal inside a quotation
 						stkch.Push(ch);
 					}
 				}
