@@ -46,6 +46,18 @@ namespace SiteVerify.Tests
 			return nodes.Where(x => x.GetType() != typeof(XHTMLParser.XText)).Select(x => x.Tag).ToArray();
 		}
 
+		/// <summary>
+		/// Writes the tree to sOut as it was read (no reformatting, no trademark comment) and returns the text.
+		/// </summary>
+		private static string GenerateAsIs(XParseStream xps, string sOut)
+		{
+			XGenerateFile gen = new XGenerateFile(sOut, xps);
+			gen.PutTrademark = false;
+			gen.Reformat = false;
+			gen.Generate();
+			return File.ReadAllText(sOut);
+		}
+
 		private class StringHtmlParser : HTMLParser
 		{
 			private readonly TextReader txrdr;
@@ -127,26 +139,19 @@ namespace SiteVerify.Tests
 		{
 			XParseStream xps = Parse(sXhtml);
 			string sOut = Path.Combine(sDir, "out.xhtml");
-			XGenerateFile gen = new XGenerateFile(sOut, xps);
-			gen.PutTrademark = false;
-			gen.Reformat = false;
-			gen.Generate();
+			string sText = GenerateAsIs(xps, sOut);
 			XParseStream xpsBack = new XParseStream(sOut);
 			xpsBack.Parse();
 			XParseTreeComparer cmp = new XParseTreeComparer(xps, xpsBack);
 			cmp.IgnoreWhitespace = true;
 			Assert.True(cmp.Compare());
-			Assert.DoesNotContain("Processed by", File.ReadAllText(sOut));
+			Assert.DoesNotContain("Processed by", sText);
 
 			new XGenerateFile(sOut, Parse(sXhtml.TrimEnd())).Generate();
 			Assert.Matches(@"<!--Processed by ZenraTra\.Parsers, Version [\d.]+-->\s*$", File.ReadAllText(sOut));
 
 			const string sSpaced = "<div>\n  some   spaced\n\ttext <i>here</i>\n</div>";
-			XGenerateFile genKeep = new XGenerateFile(sOut, Parse(sSpaced));
-			genKeep.PutTrademark = false;
-			genKeep.Reformat = false;
-			genKeep.Generate();
-			Assert.Equal(sSpaced, File.ReadAllText(sOut));
+			Assert.Equal(sSpaced, GenerateAsIs(Parse(sSpaced), sOut));
 		}
 
 		[Fact]
@@ -160,21 +165,13 @@ namespace SiteVerify.Tests
 			Assert.Equal("first", xndNew.FindAttribute("class").Value);
 			Assert.Equal(xndP.LineNumber, xndNew.LineNumber);
 			string sOut = Path.Combine(sDir, "out.xhtml");
-			XGenerateFile gen = new XGenerateFile(sOut, xps);
-			gen.PutTrademark = false;
-			gen.Reformat = false;
-			gen.Generate();
-			Assert.Equal("<div>\n<section class=\"first\">Hello <b>bold</b> world</section>\n</div>", File.ReadAllText(sOut));
+			Assert.Equal("<div>\n<section class=\"first\">Hello <b>bold</b> world</section>\n</div>", GenerateAsIs(xps, sOut));
 
 			XParseStream xpsHtml = new XParseStream(new StringReader("<p>one<i></i></p>"));
 			xpsHtml.SetHTMLDoctype();
 			xpsHtml.Parse();
 			xpsHtml.CollectByTag("i")[0].ReplaceSelf("em");
-			XGenerateFile genHtml = new XGenerateFile(sOut, xpsHtml);
-			genHtml.PutTrademark = false;
-			genHtml.Reformat = false;
-			genHtml.Generate();
-			Assert.Equal("<p>one<em></em></p>", File.ReadAllText(sOut));
+			Assert.Equal("<p>one<em></em></p>", GenerateAsIs(xpsHtml, sOut));
 		}
 
 		[Fact]
