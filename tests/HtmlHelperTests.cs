@@ -14,7 +14,7 @@ using XLinkItem = HtmlHelper.XLinkChecker.XLinkItem;
 namespace SiteVerify.Tests
 {
 	/// <summary>
-	/// 003_HtmlHelper: link crawler, exclusions, stream transformer, DTD validation.
+	/// HtmlHelper: link crawler, exclusions, stream transformer, DTD validation.
 	/// </summary>
 	public class HtmlHelperTests : IDisposable
 	{

@@ -9,7 +9,7 @@ using ZenraTra.Parsers;
 namespace SiteVerify.Tests
 {
 	/// <summary>
-	/// 002_shared: ZenraTra.Parsers.
+	/// ZenraTra.Parsers: ZenraTra.Parsers.
 	/// </summary>
 	public class ParsersTests : IDisposable
 	{

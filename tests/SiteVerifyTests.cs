@@ -14,7 +14,7 @@ using Xunit;
 namespace SiteVerify.Tests
 {
 	/// <summary>
-	/// 004_SiteVerify: the program started through its Main, its forms driven as a person would,
+	/// SiteVerify: the program started through its Main, its forms driven as a person would,
 	/// against a local site. Settings go to a temporary XDG_CONFIG_HOME, the registry to a
 	/// temporary MONO_REGISTRY_PATH, and a stand-in xdg-open on PATH records what is opened.
 	/// </summary>

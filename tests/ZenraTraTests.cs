@@ -8,7 +8,7 @@ using ZenraTra.Encryption;
 namespace SiteVerify.Tests
 {
 	/// <summary>
-	/// 001_ZenraTra: Encryptor, Aes, RijndaelStream, ZipEncrypter, MD5Hash and ShaHash.
+	/// ZenraTra: Encryptor, Aes, RijndaelStream, ZipEncrypter, MD5Hash and ShaHash.
 	/// </summary>
 	public class ZenraTraTests : IDisposable
 	{
