@@ -36,7 +36,7 @@ namespace ZenraTra.Encryption
 	/// </remarks>
 	public class Encryptor
 	{
-		#region Tests
+		#region EType
 		/// <summary>
 		/// EType is a little enum that determines which encryption method
 		/// should be used.
@@ -89,7 +89,7 @@ namespace ZenraTra.Encryption
 
 			return eType;
 		}
-		#endregion Tests
+		#endregion EType
 
 		/// <summary>
 		/// Type of the encryptor (important if Automatic).

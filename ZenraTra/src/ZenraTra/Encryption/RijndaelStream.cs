@@ -19,7 +19,7 @@ namespace ZenraTra.Encryption
 		/// Create a (symetric) Rijndael Cipher with some standard settings.
 		/// </summary>
 		/// <returns></returns>
-		static RijndaelManaged GetBaseStream()
+		static RijndaelManaged GetBaseCipher()
 		{
 			RijndaelManaged rijndaelCipher = new  System.Security.Cryptography.RijndaelManaged();
 			rijndaelCipher.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
@@ -39,7 +39,7 @@ namespace ZenraTra.Encryption
 		/// <param name="bEncrypt">if true then encrypting, otherwise decrypting</param>
 		public RijndaelStream(Stream stream, bool bEncrypt, string sPassword, bool bCompress)
 		{
-			rijndaelCipher = GetBaseStream(); 
+			rijndaelCipher = GetBaseCipher(); 
 
 			strmSource     = stream;
 			this.bEncrypt  = bEncrypt;
@@ -266,13 +266,11 @@ namespace ZenraTra.Encryption
 
 			// Accumulate each character numeric encoding to form the salt
 			int saltValueBytesIndex = 0;
-			char cpasswordChar;
 			byte bpasswordChar;
 
 			foreach(char passwordChar in sPassword)
 			{
-				cpasswordChar = passwordChar;
-				bpasswordChar = (byte)(cpasswordChar & 0xff);
+				bpasswordChar = (byte)(passwordChar & 0xff);
 				saltValueBytes[saltValueBytesIndex++] += bpasswordChar;
 				
 				if (saltValueBytesIndex >= saltValueBytes.Length)
@@ -325,11 +323,11 @@ namespace ZenraTra.Encryption
 			FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
 			FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
 
-			using (Stream strmJiggle = new RijndaelStream(fsSource, bEncrypt, sPassword, bCompress))
+			using (Stream strmRijndael = new RijndaelStream(fsSource, bEncrypt, sPassword, bCompress))
 			{
-				while (strmJiggle.CanRead)
+				while (strmRijndael.CanRead)
 				{
-					int i32 = strmJiggle.ReadByte();
+					int i32 = strmRijndael.ReadByte();
 					if (i32 < 0 || i32 > 0xff)
 					{
 						break;
@@ -356,7 +354,7 @@ namespace ZenraTra.Encryption
 
 			try
 			{
-				RijndaelManaged rm = GetBaseStream();	// Safely create a crypto engine
+				RijndaelManaged rm = GetBaseCipher();	// Safely create a crypto engine
 				ICryptoTransform transform = GetTransform(rm, password, false);
 
 				MemoryStream	mstrmCypher = new MemoryStream(abCypher);
@@ -426,7 +424,7 @@ namespace ZenraTra.Encryption
 		public static byte[] EncryptOnce(byte[] abPlain, string password, bool bCompress)
 		{
 			// Exceptions may occur for length problems.
-			RijndaelManaged rm = GetBaseStream();
+			RijndaelManaged rm = GetBaseCipher();
 			ICryptoTransform transform = GetTransform(rm, password, true);
 			MemoryStream  mstrmCypher  = new MemoryStream();	// WRITE_ONLY
 			CryptoStream  cryptoStreamCypher = new CryptoStream(mstrmCypher, transform, CryptoStreamMode.Write);

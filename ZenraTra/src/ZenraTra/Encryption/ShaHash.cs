@@ -56,7 +56,7 @@ namespace ZenraTra.Encryption
     public static String SHA1HashEncode(String filePath, EncodeStyle encode)
     {
       SHA1 sha1 = new SHA1CryptoServiceProvider();
-      byte[] hashValue = new byte[60];
+      byte[] hashValue;
       string hashCode="";
       using (StreamReader reader = new System.IO.StreamReader(filePath))
       {

@@ -170,11 +170,11 @@ namespace ZenraTra.Encryption
 			FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
 			FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
 
-			using (InflaterInputStream isReadGZip = new InflaterInputStream(fsSource))
+			using (InflaterInputStream isInflater = new InflaterInputStream(fsSource))
 			{
-				while (isReadGZip.CanRead)
+				while (isInflater.CanRead)
 				{
-					int i32 = isReadGZip.ReadByte();
+					int i32 = isInflater.ReadByte();
 					if (i32 < 0 || i32 > 0xff)
 					{
 						break;
@@ -193,7 +193,7 @@ namespace ZenraTra.Encryption
 
 			// oddly - this streams is writable ONLY (generates a w-only error). 
 			// and not readable 
-			using (DeflaterOutputStream osWriteGZip = new DeflaterOutputStream(fsTarget))
+			using (DeflaterOutputStream osDeflater = new DeflaterOutputStream(fsTarget))
 			{
 				while (fsSource.CanRead)
 				{
@@ -202,7 +202,7 @@ namespace ZenraTra.Encryption
 					{
 						break;
 					}
-					osWriteGZip.WriteByte((byte)i32);
+					osDeflater.WriteByte((byte)i32);
 				}
 			} 
 			fsSource.Flush();
