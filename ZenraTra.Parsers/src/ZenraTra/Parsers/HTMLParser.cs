@@ -16,7 +16,6 @@ namespace ZenraTra.Parsers
 		override internal void DoctypeNotify(XHTMLParser.XDoctypeNode xnd)
 		{
 			EDoctype eLocalDtype = Doctype; // parent's type, for sure
-			string sLocalDocVersion = DoctypeVersion;
 
 			base.DoctypeNotify (xnd); // overwrites
 

@@ -79,7 +79,7 @@ namespace ZenraTra.Parsers
 				}
 				return true;
 			} // Initialize
-		} // FormControl
+		} // FieldControl
 
 		public class FieldControlList : List<FieldControl>
 		{}
@@ -93,15 +93,13 @@ namespace ZenraTra.Parsers
 
 		private void Initialize()
 		{
-			xndlForm = xndlForm = parser.Anchor.CollectByTag("form");
+			xndlForm = parser.Anchor.CollectByTag("form");
 			if(0 == xndlForm.Count )
 			{
 				return;
 			}
 
 			XHTMLParser.XNodeList xndl = xndlForm[0].CollectByTag("input");
-
-			XNodeChooser.ChoiceList lstInput = XNodeChooser.ChooseByTag(xndlForm[0], "input");
 
 			foreach (XHTMLParser.XNode xnd in xndl)
 			{

@@ -74,7 +74,7 @@ public partial class XHTMLParser
 		}
 
 		/// <summary>
-		/// This is a comment tag for internal use within the XArrowParser
+		/// This is a comment tag for internal use within the XHTMLParser
 		/// </summary>
 		protected static string sTagComment = "!--";
 		}

@@ -849,10 +849,9 @@ public partial class XHTMLParser
 			{
 			string sThisTag = (Tag == null ? "??" : Tag);
 			string sParentTag = (Parent == null || (Parent.Tag == null) ? "??" : Parent.Tag);
-			int cDepth = Depth;
 			string sOut =
 				string.Format("{0}: {1}/{2}/{3}",
-							  GetType().Name, sThisTag, sParentTag, cDepth);
+							  GetType().Name, sThisTag, sParentTag, Depth);
 			return sOut;
 			}
 

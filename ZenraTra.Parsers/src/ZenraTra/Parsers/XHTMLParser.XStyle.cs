@@ -14,7 +14,7 @@ public partial class XHTMLParser
 		/// <returns>how to parse style tags</returns>
 		public static string TagStyle
 			{
-			get { return sTagScript; }
+			get { return sTagStyle; }
 			}
 
 		/// <summary>
@@ -58,7 +58,7 @@ public partial class XHTMLParser
 		/// use lower cased version for comparison -- this tag is present uppercase only for
 		/// most designer tools, which correctly render to lower case.
 		/// </summary>
-		protected static string sTagScript = "style";
+		protected static string sTagStyle = "style";
 		}
    }
 }

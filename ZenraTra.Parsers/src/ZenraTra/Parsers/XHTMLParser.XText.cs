@@ -117,7 +117,7 @@ public partial class XHTMLParser
 			}
 
 		/// <summary>
-		/// This is a script tag for internal use within the XArrowParser
+		/// This is the literal text tag for internal use within the XHTMLParser
 		/// </summary>
 		protected static readonly string sTagName = "Literal";
 		}

@@ -169,7 +169,7 @@ namespace ZenraTra.Parsers
 			{
 			string sKey = xti.Key;
 			if (dictTagInfo.ContainsKey(sKey))
-				throw new XHTMLParserException((XNode) null, "internal error: tag info duplicated");
+				throw new XHTMLParserException(null, "internal error: tag info duplicated");
 			dictTagInfo[sKey] = xti;
 			}
 
@@ -433,7 +433,7 @@ namespace ZenraTra.Parsers
 		/// </summary>
 		IEnumerator<XNode> IEnumerable<XNode>.GetEnumerator()
 		{
-			return (IEnumerator<XNode>)new FlatEnumerator((XHTMLParser)this);
+			return new FlatEnumerator(this);
 		}
 
 		/// <summary>

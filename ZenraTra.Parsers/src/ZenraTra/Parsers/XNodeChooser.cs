@@ -177,7 +177,7 @@ namespace ZenraTra.Parsers
 				{
 					string sLower = asAttr[i].ToLower(); // dictionary requires lower case attribute string
 					if (da.ContainsKey(sLower))
-						throw new XHTMLParserException((XHTMLParser.XNode) null, "XNodeChooser: duplicate attribute in selection list"); // == duplicate attribute matching
+						throw new XHTMLParserException(null, "XNodeChooser: duplicate attribute in selection list"); // == duplicate attribute matching
 					da[sLower] = i;
 				}
 			}

@@ -5,7 +5,7 @@ namespace ZenraTra.Parsers
 {
 	/// <summary>
 	/// XHTML and untagged HTML parser from a TextReader
-	/// XInputStream: Provides XHTMLParser.XNode access to an XHTML/HTML stream
+	/// XParseStream: Provides XHTMLParser.XNode access to an XHTML/HTML stream
 	/// Designed as a reusable parser object.
 	/// </summary>
 	public class XParseStream : XHTMLParser

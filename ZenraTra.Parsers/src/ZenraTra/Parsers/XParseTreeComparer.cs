@@ -68,7 +68,7 @@ namespace ZenraTra.Parsers
 				return false;
 
 			// do they have matching out-of-order name/value pairs?
-			bool bNodes = this.CompareAttributes( xndLeft, xndRight );
+			bool bAttributes = this.CompareAttributes( xndLeft, xndRight );
 
 			// search only for as many nodes as needed
 			int cNodes = Math.Max( xndLeft.Children.Count, xndRight.Children.Count );
@@ -77,16 +77,16 @@ namespace ZenraTra.Parsers
 			bool bChildren = true;
 			for ( int i = 0; i < cNodes; i++ )
 			{
-				XHTMLParser.XNode xndK;
-				this.SafeIndex<XHTMLParser.XNode>( xndLeft.Children, i, out xndK );
-				XHTMLParser.XNode xndL;
-				this.SafeIndex<XHTMLParser.XNode>( xndRight.Children, i, out xndL );
-				if ( !this.Compare( xndK, xndL ) )
+				XHTMLParser.XNode xndChildLeft;
+				this.SafeIndex<XHTMLParser.XNode>( xndLeft.Children, i, out xndChildLeft );
+				XHTMLParser.XNode xndChildRight;
+				this.SafeIndex<XHTMLParser.XNode>( xndRight.Children, i, out xndChildRight );
+				if ( !this.Compare( xndChildLeft, xndChildRight ) )
 					bChildren = false;
 			}
 
 			if ( bBases && bChildren )
-				return bNodes;
+				return bAttributes;
 
 			// something failed
 			return false;
