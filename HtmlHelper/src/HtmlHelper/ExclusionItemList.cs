@@ -28,7 +28,6 @@ namespace HtmlHelper
       )
       {
       iEntry = -1;
-      string sTest = uriTest.ToString();
       int iT = 0;
       foreach(ExclusionItem xi in this)
         {

@@ -1729,7 +1729,7 @@ namespace HtmlHelper
         {
             TraceLine(string.Format("XLinkChecker: PARSE '{0}'", xliItem.Address));
             // create a reader and choose based on an html dtd
-            XLinkItemList rgszOut = new XLinkItemList();
+            XLinkItemList xlilstOut = new XLinkItemList();
             using (TextReader tr = new StringReader(sHtml))
             {
                 BumpPagesParsed();
@@ -1746,9 +1746,9 @@ namespace HtmlHelper
                 }
                 ChooserInfo chinf = new ChooserInfo(results, xps, xliItem.Address);
                 CollectChoices(chinf);
-                rgszOut = chinf.ItemList;
+                xlilstOut = chinf.ItemList;
             }
-            foreach (XLinkItem xlisub in rgszOut)
+            foreach (XLinkItem xlisub in xlilstOut)
             {
                 SetItemPending(xliItem, xlisub);
             }

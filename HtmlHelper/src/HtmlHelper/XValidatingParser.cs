@@ -165,8 +165,6 @@ namespace HtmlHelper
                 edCur = FindDeclaration(xnd);
                 if (edCur != null)
                 {
-                    Sgml.DeclaredContent dc = edCur.ContentModel.DeclaredContent;
-
                     if (xnd.Dangling && !edCur.EndTagOptional)
                     {
                         Log(EError.NoEndTag, xnd, null, String.Format("No end tag found and end tag not optional"));
