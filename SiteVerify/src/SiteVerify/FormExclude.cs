@@ -69,7 +69,7 @@ namespace SiteVerify
         {
             if ((iItem < 0) || (iItem >= this.lvwExclude.Items.Count))
             { return null; }
-            ListViewItem lvi = (ListViewItem)this.lvwExclude.Items[iItem];
+            ListViewItem lvi = this.lvwExclude.Items[iItem];
             if (lvi.SubItems.Count < 2)
             { return null; }
             string sType = lvi.SubItems[0].Text;
@@ -113,7 +113,6 @@ namespace SiteVerify
             int n = 0;
             foreach (object o in this.lvwExclude.Items)
             {
-                ListViewItem lvi = (ListViewItem)o;
                 ExclusionItem xi = GetExclusionItem(n++);
                 xil.Add(xi);
             }

@@ -182,10 +182,10 @@ namespace SiteVerify
         /// Starts the default browser for the given address as a separate process.
         /// </summary>
         /// <param name="sUrl"></param>
-        private void LaunchIEProcess(string sUrl)
+        private void LaunchDefaultBrowserProcess(string sUrl)
         {
             Process.Start(sUrl);
-        }// LaunchIEProcess
+        }// LaunchDefaultBrowserProcess
 
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace SiteVerify
             string sPath = Path.Combine(
                     HelpDirectory,
                     "default.htm");
-            LaunchIEProcess(sPath);
+            LaunchDefaultBrowserProcess(sPath);
         }// StartHelpBrowser
 
 
@@ -222,8 +222,8 @@ namespace SiteVerify
         /// Verifies the URL in the box. If return is true, the URL is valid
         /// and operations should proceed. If the return value is false, the
         /// URL wasn't valid (null string, for example, or the wrong sort of
-        /// URL for some reason) and operations must be cancelled. The operary
-        /// form parameter pertains to two cases:
+        /// URL for some reason) and operations must be cancelled. The uri
+        /// parameter pertains to two cases:
         /// <list type="bullet">
         /// <item><description>The URL is valid as typed</description></item>
         /// <item><description>The URL has some small flaw (such as
@@ -560,7 +560,7 @@ namespace SiteVerify
                 Checker = new XLinkChecker(
                     uri,
                     cThreads,
-                    (Control)this,
+                    this,
                     ItemDone);
                 Checker.HttpTimeoutMS = cHTTPTimeout;
                 Checker.SetExclusions(GetExclusions(uri));
@@ -750,7 +750,7 @@ namespace SiteVerify
 
 
         /// <summary>
-        /// Loads the operary results into the tree view.
+        /// Loads the current results into the tree view.
         /// </summary>
         private void LoadResults()
         {
@@ -763,11 +763,10 @@ namespace SiteVerify
             tvwLink.BeginUpdate();
             try
             {
-                // 1 program
                 tvwLink.Nodes.Clear();
                 if (menuOptLinks.Checked)
                 {
-                    // 2a forward links from operary sites
+                    // forward links from the current sites
                     if (Results != null)
                         LoadResultsForwards();
 
@@ -777,7 +776,7 @@ namespace SiteVerify
                 }
                 else
                 {
-                    // 2b reverse links to operary sites
+                    // reverse links to the current sites
                     if (Results != null)
                         LoadResultsReversed();
 
@@ -838,11 +837,11 @@ namespace SiteVerify
                 eligible = true;
 
             // test for incomplete or excluded housekeeping
-            bool horses =
+            bool bShow =
                 (eligible || menuOptShowInc.Checked) &&     // completed, or OK to show?
                 (!exc || menuOptShowExcluded.Checked);      // excluded, or OK to show?
 
-            return horses;
+            return bShow;
         }
 
 
