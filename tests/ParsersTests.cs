@@ -9,7 +9,7 @@ using ZenraTra.Parsers;
 namespace SiteVerify.Tests
 {
 	/// <summary>
-	/// ZenraTra.Parsers: ZenraTra.Parsers.
+	/// ZenraTra.Parsers: parse, generate, transform and compare XHTML.
 	/// </summary>
 	public class ParsersTests : IDisposable
 	{
