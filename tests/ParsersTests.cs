@@ -88,6 +88,7 @@ namespace SiteVerify.Tests
 				Assert.Equal("1.0", xps.DoctypeVersion);
 				Assert.Equal("en", xps.DoctypeLanguage);
 				Assert.Equal("http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd", xps.DoctypeUri);
+				Assert.Equal("\"-//W3C//DTD XHTML 1.0 Strict//EN\"", xps.DoctypeNode.PublicID);
 				Assert.Equal(2, xps.CountByTag("p"));
 				Assert.Equal("first", xps.CollectByTag("p")[0].FindAttribute("CLASS").Value);
 				Assert.Equal(new[] { "?xml", "!DOCTYPE", "html", "head", "title", "style", "script", "body", "!--", "p", "b", "p", "br" },
@@ -100,14 +101,19 @@ namespace SiteVerify.Tests
 				Assert.DoesNotContain("var x", sText);
 				Assert.DoesNotContain("a note", sText);
 			}
+			Assert.Equal(1, Parse("<div><p>x</p ></div>").CountByTag("p"));
 		}
 
 		[Fact]
 		public void UnclosedTagFailsStrictParsingAndIsClosedWhenRelaxed()
 		{
 			const string sBroken = "<html>\n<body><p>open paragraph\n</body></html>";
-			XHTMLParserException ex = Assert.Throws<XHTMLParserException>(() => Parse(sBroken));
+			StringReader rdr = new StringReader(sBroken);
+			XHTMLParserException ex = Assert.Throws<XHTMLParserException>(() => new XParseStream(rdr).Parse());
 			Assert.Contains("(line 2, char", ex.Message);
+			Assert.Equal(1, ex.LineNumber);
+			Assert.NotNull(ex.Parser);
+			Assert.Throws<ObjectDisposedException>(() => rdr.Peek());
 
 			XParseStream xps = Parse(sBroken, true);
 			XHTMLParser.XNode xndP = xps.CollectByTag("p")[0];
@@ -207,6 +213,8 @@ namespace SiteVerify.Tests
 				Parse("<div id=\"b\"><p>one</p><p>2</p></div>"));
 			Assert.False(cmp.Compare());
 			Assert.Equal(3, cmp.Errors);
+			cmp.ErrorLimit = 2;
+			Assert.Throws<XHTMLParserException>(() => cmp.Compare());
 
 			XParseTreeComparer cmpWhite = new XParseTreeComparer(Parse("<div><p>one two</p></div>"), Parse("<div><p> one\ttwo </p>\n</div>"));
 			Assert.False(cmpWhite.Compare());
@@ -234,10 +242,11 @@ namespace SiteVerify.Tests
 			Assert.Equal(HTTPResponder.EInputType.button, HTTPResponder.GetInputType("email"));
 
 			Assert.False(new HTTPResponder(Parse("<p>no form</p>")).Response(Encoding.ASCII, out bPost, out sAction, out sData, out sEncoding, out abData));
-			HTTPResponder rspGet = new HTTPResponder(Parse("<form action=\"q\"><input type=\"text\" name=\"s\" value=\"v\" /></form>"));
+			HTTPResponder rspGet = new HTTPResponder(Parse("<form action=\"q\"><input type=\"text\" name=\"s\" value=\"v\" />" +
+				"<input name=\"t\" value=\"w\" /><input type=\"submit\" name=\"go\" /></form>"));
 			Assert.True(rspGet.Response(Encoding.ASCII, out bPost, out sAction, out sData, out sEncoding, out abData));
 			Assert.False(bPost);
-			Assert.Equal("s=v", sData);
+			Assert.Equal("s=v&t=w", sData);
 			HTTPResponder rspMulti = new HTTPResponder(Parse("<form action=\"u\" enctype=\"multipart/form-data\"></form>"));
 			Assert.Throws<NotImplementedException>(() => rspMulti.Response(Encoding.ASCII, out bPost, out sAction, out sData, out sEncoding, out abData));
 		}

@@ -60,10 +60,10 @@ namespace ZenraTra.Parsers
 					return false;
 
 				XHTMLParser.XPair[] axp = HTTPResponder.MapAttributes(xndInput, dictAttr);
-				if (null == axp[AttrIndex(EAttr.name)] || null == axp[AttrIndex(EAttr.type)])
+				if (null == axp[AttrIndex(EAttr.name)])
 					return false;
 				this.sName = axp[AttrIndex(EAttr.name)].Value;
-				this.sType = axp[AttrIndex(EAttr.type)].Value;
+				this.sType = axp[AttrIndex(EAttr.type)] != null ? axp[AttrIndex(EAttr.type)].Value : "text";
 				this.sValue = axp[AttrIndex(EAttr.value)] != null ? axp[AttrIndex(EAttr.value)].Value : "";
 				this.sValueFinal = this.sValue;
 				this.eiType = HTTPResponder.GetInputType(sType);
@@ -145,6 +145,8 @@ namespace ZenraTra.Parsers
 				HTTPResponder.FieldControl fc = Fields[i];
 				if (fc.bSuccessful)
 				{
+					if (sbFormData.Length > 0)
+						sbFormData.Append('&');
 					sbFormData.Append(HttpUtility.UrlEncode(fc.sName));
 					sbFormData.Append('=');
 					string sValue = fc.sValueFinal;
@@ -157,8 +159,6 @@ namespace ZenraTra.Parsers
 							break;
 					}
 					sbFormData.Append(HttpUtility.UrlEncode(sValue));
-					if (i + 1 < Fields.Count)
-						sbFormData.Append('&');
 				}
 			}
 

@@ -347,7 +347,7 @@ namespace ZenraTra.Parsers
 		{
 			if (bAllowLineBreak)
 			{
-				if (IsLineBreakNeeded(s.Length + this.cLineChars))
+				if (IsLineBreakNeeded(s.Length))
 					PutLineBreak();
 			}
 			cLineChars += s.Length;

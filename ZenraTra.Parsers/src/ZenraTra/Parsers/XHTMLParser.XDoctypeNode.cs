@@ -116,7 +116,7 @@ public partial class XHTMLParser
 				{
 				return false; // we only parse public doctypes
 				}
-			sPublicID = Attributes[1].Attribute;
+			sPublicID = Attributes[2].Attribute;
 
 			var xp = Attributes[2];
 			var sIdent = xp.Attribute;

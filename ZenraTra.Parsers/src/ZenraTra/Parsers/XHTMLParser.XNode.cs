@@ -580,6 +580,7 @@ public partial class XHTMLParser
 				throw new XHTMLParserException(this, "Quoted string in closing tag syntax");
 
 			ehld.ich = Parser.NextNonWhiteSpace();
+			ehld.etk = XTokens.Token(ehld.ich);
 			if (ehld.etk != XTokens.EToken.TagClose)
 				throw new XHTMLParserException(this, "missing tag mark");
 

@@ -32,13 +32,15 @@ namespace ZenraTra.Parsers
 		public XHTMLParserException( XHTMLParser.XNode xnd, string sMsg )
 			: base( FormatMessage( xnd, sMsg ) )
 		{
-			this.xnd = xnd;
+			if (xnd != null)
+				this.Node = xnd;
 		}
 
 		public XHTMLParserException( XHTMLParser.XNode xnd, string sMsg, Exception exInner )
 			: base( FormatMessage( xnd, sMsg ), exInner )
 		{
-			this.xnd = xnd;
+			if (xnd != null)
+				this.Node = xnd;
 		}
 
 		protected static string FormatMessage( XHTMLParser.XNode xnd, string sMsg )

@@ -63,11 +63,16 @@ namespace ZenraTra.Parsers
 
 		public override void Parse()
 		{
-			base.Parse ();
-			this.txrdr.Close();
-			this.txrdr.Dispose();
-			this.txrdr = null;
-
+			try
+			{
+				base.Parse ();
+			}
+			finally
+			{
+				this.txrdr.Close();
+				this.txrdr.Dispose();
+				this.txrdr = null;
+			}
 		}
 
 		public string FileName

@@ -40,7 +40,7 @@ namespace ZenraTra.Parsers
 
 		protected void Error( XHTMLParser.XNode xnd )
 		{
-			if ( cError++ > cErrorLimit )
+			if ( ++cError > cErrorLimit )
 				throw new XHTMLParserException( xnd, "error limit exceeded" );
 		}
 
