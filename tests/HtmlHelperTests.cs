@@ -22,7 +22,7 @@ namespace SiteVerify.Tests
 
 		public HtmlHelperTests()
 		{
-			site.Pages["/site/"] = "<html><head><title>Index</title><meta http-equiv=\"refresh\" content=\"30; url=refresh.html\"></head>" +
+			site.Pages["/site/"] = "<html><head><title>Index</title><meta http-equiv=\"refresh\" content=\"30; url=refresh.html?a=1\"></head>" +
 				"<body><p>Welcome home</p><a href=\"page2.html\">two</a> <a href=\"missing.html\">gone</a> <img src=\"image.png\">" +
 				"<a href=\"sub/page3.html#top\">three</a> <a href=\"" + site.Root + "outside.html\">out</a> <a href=\"mailto:x@example.com\">mail</a></body></html>";
 			site.Pages["/site/page2.html"] = "<html><body><p>Page two</p><a href=\"sub/page3.html\">three</a><a href=\"/site/\">home</a></body></html>";
@@ -72,6 +72,7 @@ namespace SiteVerify.Tests
 				.Select(p => p.LinkFrom.Address.AbsolutePath + ">" + p.LinkTo.Address.AbsolutePath).ToArray();
 			Assert.Equal(9, asPairs.Length);
 			Assert.Contains("/site/>/site/refresh.html", asPairs);
+			Assert.Equal("?a=1", items["/site/refresh.html"].Address.Query);
 			Assert.Contains("/site/page2.html>/site/", asPairs);
 			Assert.Contains("/site/sub/page3.html>/site/page2.html", asPairs);
 
@@ -90,6 +91,8 @@ namespace SiteVerify.Tests
 			Assert.Equal(XLinkItem.EType.WebPage, items["/site/"].ItemType);
 			Assert.Equal(new[] { "/site/", "/site/sub/page3.html" },
 				xlc.Results.ItemLinkageList(items["/site/page2.html"], true, false).Select(x => x.Address.AbsolutePath).ToArray());
+			Assert.Equal(new[] { "/site/", "/site/sub/page3.html" },
+				xlc.Results.PairLinkageList(items["/site/page2.html"], true).Select(p => p.LinkFrom.Address.AbsolutePath).ToArray());
 
 			XLinkChecker.XResultSummary xrs = xlc.Results.Summary();
 			Assert.Equal(7, xrs.cRegistrations);

@@ -72,9 +72,10 @@ namespace HtmlHelper
         internal static void TraceLine(string s)
         {
             Trace.WriteLine(string.Format("XLinkChecker: {0}", s));
-            if (tracers != null)
+            Tracer trcs = tracers;
+            if (trcs != null)
             {
-                foreach (Tracer tp in tracers.GetInvocationList())
+                foreach (Tracer tp in trcs.GetInvocationList())
                 {
                     tp(s);
                 }
@@ -784,9 +785,8 @@ namespace HtmlHelper
             {
                 if (bReversed)
                 {
-                    XLinkPair xSwap = y;
-                    y = x;
-                    x = xSwap;
+                    x = new XLinkPair(x.LinkTo, x.LinkFrom);
+                    y = new XLinkPair(y.LinkTo, y.LinkFrom);
                 }
                 int iResult = XLinkItemComparer.Compare(x.LinkFrom, y.LinkFrom);
                 if (iResult == 0)
@@ -1928,12 +1928,12 @@ namespace HtmlHelper
             string sHref = null;
             if (bRedirection && sContent != null)
             {
-                // simple parse of the refresh url; anything after ';' or '=' is dropped
+                // simple parse of the refresh url; anything after ';' is dropped
                 int i = sContent.IndexOf("url=", StringComparison.OrdinalIgnoreCase);
                 if (i >= 0)
                 {
                     string sUrl = sContent.Substring(i + "url=".Length);
-                    string[] rgs = sUrl.Split(new char[] { ';', '=' });
+                    string[] rgs = sUrl.Split(new char[] { ';' });
                     if (rgs.Length > 0)
                     {
                         sHref = rgs[0];
