@@ -271,7 +271,6 @@ namespace SiteVerify.Tests
 		private static void Type(TextBox tbx, string sText)
 		{
 			tbx.Text = sText;
-			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tbx, new object[] { new KeyPressEventArgs('x') });
 		}
 
 		[Fact]
@@ -316,6 +315,8 @@ namespace SiteVerify.Tests
 					TextBox tbxValue = F<TextBox>(fe, "tbxValue");
 					ListView lvw = F<ListView>(fe, "lvwExclude");
 					Assert.Equal(site.Root + "site/", F<TextBox>(fe, "tbxUrl").Text);
+					Type(tbxValue, "s");
+					Assert.True(F<Button>(fe, "butnAdd").Enabled);
 					Type(tbxValue, "sub");
 					F<Button>(fe, "butnAdd").PerformClick();
 					Assert.Contains("'" + site.Root + "site/sub' generated from 'sub'", F<TextBox>(fe, "tbxMsgs").Text);

@@ -151,7 +151,7 @@ namespace SiteVerify
             this.tbxValue.Name = "tbxValue";
             this.tbxValue.Size = new System.Drawing.Size(358, 21);
             this.tbxValue.TabIndex = 11;
-            this.tbxValue.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbxValue_KeyPress);
+            this.tbxValue.TextChanged += new System.EventHandler(this.tbxValue_TextChanged);
             // 
             // label5
             // 

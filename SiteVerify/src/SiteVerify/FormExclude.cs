@@ -338,7 +338,7 @@ namespace SiteVerify
         private void tbxMsgs_TextChanged(object sender, EventArgs e)
         { HandleActivation(); }
 
-        private void tbxValue_KeyPress(object sender, KeyPressEventArgs e)
+        private void tbxValue_TextChanged(object sender, EventArgs e)
         { HandleActivation(); }
     }
 }
