@@ -150,12 +150,17 @@ namespace SiteVerify.Tests
 			Assert.Throws<ApplicationException>(() => ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.None, true, sSource));
 			Assert.Throws<ArgumentNullException>(() => ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.None, true, ""));
 
-			// without a password the encryption option is dropped: the encrypted file is copied as it is
+			// an encrypted file without a password is refused
 			ZipEncrypter.ZipEncryptFile(ZipEncrypter.EOptions.Encrypted, true, sSource, null, "pass1234");
 			string sOut = Path.Combine(sDir, "out.txt");
-			ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.Encrypted, false, sSource + ".zenc", sOut);
-			Assert.Equal(File.ReadAllBytes(sSource + ".zenc"), File.ReadAllBytes(sOut));
+			Assert.Contains("missing password", Assert.Throws<ApplicationException>(() => ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.Encrypted, false, sSource + ".zenc", sOut)).Message);
 			Assert.Throws<System.Security.Cryptography.CryptographicException>(() => ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.Encrypted, false, sSource + ".zenc", sOut, "wrong999"));
+			// a failed run leaves no file open
+			File.Open(sOut, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			File.Open(sSource + ".zenc", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			string sNotZipped = WriteFile("bad.zpenc", Encoding.ASCII.GetBytes("not deflated"));
+			Assert.ThrowsAny<Exception>(() => ZipEncrypter.UnzipUnencryptFile(ZipEncrypter.EOptions.Zipped, true, sNotZipped));
+			File.Open(Path.Combine(sDir, "bad"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 		}
 
 		[Fact]

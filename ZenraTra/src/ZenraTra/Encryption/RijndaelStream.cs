@@ -320,8 +320,8 @@ namespace ZenraTra.Encryption
 		public static void ProcessFiles(string sfnSource, string sfnTarget, string sPassword, 
 										bool bCompress, bool bEncrypt)
 		{
-			FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
-			FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
+			using FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
+			using FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
 
 			using (Stream strmRijndael = new RijndaelStream(fsSource, bEncrypt, sPassword, bCompress))
 			{

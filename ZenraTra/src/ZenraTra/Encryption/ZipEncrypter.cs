@@ -167,8 +167,8 @@ namespace ZenraTra.Encryption
 	
 		static void ExpandFromZipFile(string sfnSource, string sfnTarget)
 		{
-			FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
-			FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
+			using FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
+			using FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
 
 			using (InflaterInputStream isInflater = new InflaterInputStream(fsSource))
 			{
@@ -188,8 +188,8 @@ namespace ZenraTra.Encryption
 		}
 		static void CompressToZipFile(string sfnSource, string sfnTarget)
 		{
-			FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
-			FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
+			using FileStream fsSource = new FileStream(sfnSource, FileMode.Open, FileAccess.Read);
+			using FileStream fsTarget = new FileStream(sfnTarget, FileMode.Create);
 
 			// oddly - this streams is writable ONLY (generates a w-only error). 
 			// and not readable 
@@ -343,7 +343,10 @@ namespace ZenraTra.Encryption
 			}
 
 			// preambles: use the password to set the encryption parameter
-			eopt = ToggleEncryption(eopt, sPassword);
+			if (!string.IsNullOrEmpty(sPassword))
+			{
+				eopt = ToggleEncryption(eopt, sPassword);
+			}
 
 			// remove special extension from the file name if required
 			if (bRemoveSpecialExtension)
